@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Drawing;
@@ -68,7 +69,7 @@ namespace ftp_img
             {
 
                 // Abre tabela de fotos
-                OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\SGI\Banco\bdsgen.mdb");
+                OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConfigurationManager.AppSettings["BancoFotos"]);
                 cnnConectaOleDB.Open();
 
                 OleDbCommand cmdAux = new OleDbCommand("SELECT COUNT(*) FROM tblFotos WHERE StatusConf=1 AND (StatusFtpNet=0 OR StatusFtpBr=0 OR StatusUpd=0)", cnnConectaOleDB);
@@ -85,7 +86,7 @@ namespace ftp_img
 
                     tsslStatus.Text = "Enviando arquivos de imagem para servidor de imagens (armazenamento em nuvem)";
 
-                    cnnConectaSQL = new SqlConnection("Data Source=db.imagens.example,1433; Initial Catalog=mivino; User ID=<db-user>; Password=<db-password>; MultipleActiveResultSets=True");
+                    cnnConectaSQL = new SqlConnection("Data Source=" + ConfigurationManager.AppSettings["ServidorBanco"] + "; Initial Catalog=mivino; User ID=<db-user>; Password=<db-password>; MultipleActiveResultSets=True");
                     cnnConectaSQL.Open();
 
                     while (reader.Read())
@@ -111,7 +112,7 @@ namespace ftp_img
                             // Ordem "2" and a .jpg source give C:\SGI\IMG\123_789_2.jpg. The same
                             // file name is used for the FTP upload, NomeArq in tblFotos and Imagem
                             // in the store database, so all three must stay in step.
-                            string cArquivoFnl = @"C:\SGI\IMG\" + sku + "_" + reader["CodigoBarras"].ToString() + "_" + reader["Ordem"].ToString() + cExtensao + "";
+                            string cArquivoFnl = ConfigurationManager.AppSettings["PastaImagens"] + sku + "_" + reader["CodigoBarras"].ToString() + "_" + reader["Ordem"].ToString() + cExtensao + "";
 
                             // File.Copy without overwrite throws when the target exists, and a
                             // re-send must replace the earlier output, so any previous final file
@@ -167,7 +168,7 @@ namespace ftp_img
                                 // the upload.
                                 if (reader["Reenvio"].ToString() == "1")
                                 {
-                                    DeleteFileOnFtpServer(new Uri("ftp://ftp.imagens.example/web/upload/produtos/big/" + Path.GetFileName(cArquivoFnl)), "<ftp-user>", "<ftp-password>");
+                                    DeleteFileOnFtpServer(new Uri("ftp://" + ConfigurationManager.AppSettings["ServidorFtp"] + "/web/upload/produtos/big/" + Path.GetFileName(cArquivoFnl)), "<ftp-user>", "<ftp-password>");
                                 }
 
                                 // UploadFTP_NET reports its result only through the static
@@ -341,7 +342,7 @@ namespace ftp_img
                 MessageBox.Show(ex.Message + " " + id, "Erro Envia Imagem");
                 if (id != "")
                 {
-                    OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\SGI\Banco\bdsgen.mdb");
+                    OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConfigurationManager.AppSettings["BancoFotos"]);
                     cnnConectaOleDB.Open();
                     cSQL = "DELETE FROM tblFotos WHERE Id=?";
                     OleDbCommand cmdDel = new OleDbCommand(cSQL, cnnConectaOleDB);
@@ -351,7 +352,7 @@ namespace ftp_img
                     cnnConectaOleDB.Dispose();
                     cnnConectaOleDB.Close();
                 }
-                System.Diagnostics.Process.Start(@"C:\SGI\ftp_img.exe");
+                System.Diagnostics.Process.Start(Application.ExecutablePath);
                 Application.Exit();
             }
             finally
@@ -539,7 +540,7 @@ namespace ftp_img
                 ARQUIVO.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
                 ARQUIVO.DefaultCellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
 
-                OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\SGI\Banco\bdsgen.mdb");
+                OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConfigurationManager.AppSettings["BancoFotos"]);
                 cnnConectaOleDB.Open();
 
                 // Shows at most the 1500 newest rows by Id; the filter tests only StatusUpd, not
@@ -607,8 +608,8 @@ namespace ftp_img
                                                         readerLista["DateAdd"].ToString(),
                                                         readerLista["DateEnv"].ToString(),
                                                         readerLista["DateReenv"].ToString(),
-                                                        readerLista["Caminho"].ToString() != "" ? readerLista["Caminho"].ToString() : @"C:\SGI\IMG\" + readerLista["NomeArq"].ToString(),
-                                                        @"C:\SGI\IMG\" + readerLista["NomeArq"].ToString());
+                                                        readerLista["Caminho"].ToString() != "" ? readerLista["Caminho"].ToString() : ConfigurationManager.AppSettings["PastaImagens"] + readerLista["NomeArq"].ToString(),
+                                                        ConfigurationManager.AppSettings["PastaImagens"] + readerLista["NomeArq"].ToString());
 
                     }
 
@@ -640,7 +641,7 @@ namespace ftp_img
             {
 
                 //Preparando os dados para o upload do aquivo
-                String strFtpSeboSO = "ftp.imagens.example/Web/upload/produtos/big/";
+                String strFtpSeboSO = ConfigurationManager.AppSettings["ServidorFtp"] + "/Web/upload/produtos/big/";
                 FileInfo objFile = new FileInfo(filename);
                 FtpWebRequest objFTPRequest = (FtpWebRequest)WebRequest.Create(new Uri("ftp://" + strFtpSeboSO + "/" + objFile.Name));  //url do site + nome do arquivo
                 objFTPRequest.Credentials = new NetworkCredential("<ftp-user>", "<ftp-password>"); //usuario e senha do site
@@ -736,7 +737,7 @@ namespace ftp_img
 
             if (iRegistros > 0)
             {
-                OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=C:\SGI\Banco\bdsgen.mdb");
+                OleDbConnection cnnConectaOleDB = new OleDbConnection(@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + ConfigurationManager.AppSettings["BancoFotos"]);
                 cnnConectaOleDB.Open();
                 foreach (DataGridViewRow oLinha in gridProdutos.Rows)
                 {
@@ -870,7 +871,7 @@ namespace ftp_img
                     {
                         // Any column other than the two path columns opens the uploaded image on
                         // the image server, using the file name from column 15.
-                        System.Diagnostics.Process.Start("http://imagens.example/upload/produtos/big/" + Path.GetFileName(gridProdutos.Rows[e.RowIndex].Cells[15].Value.ToString()) + "");
+                        System.Diagnostics.Process.Start("http://" + ConfigurationManager.AppSettings["ServidorImagens"] + "/upload/produtos/big/" + Path.GetFileName(gridProdutos.Rows[e.RowIndex].Cells[15].Value.ToString()) + "");
                     }
 
                 }
