@@ -1,0 +1,25 @@
+-- Photo database (tblFotos); on the shop's PC an Access table, here a SQLite file.
+CREATE TABLE tblFotos (
+    Id INTEGER PRIMARY KEY,
+    ProdutoID INTEGER,
+    Ordem INTEGER,
+    CodigoBarras TEXT,
+    Nome TEXT,
+    Caminho TEXT,
+    NomeArq TEXT,
+    StatusConf INTEGER DEFAULT 0,
+    StatusFtpNet INTEGER DEFAULT 0,
+    StatusFtpBr INTEGER DEFAULT 0,
+    StatusUpd INTEGER DEFAULT 0,
+    Reenvio INTEGER DEFAULT 0,
+    Envios INTEGER DEFAULT 0,
+    ML_Status INTEGER DEFAULT 0,
+    B2W_Status INTEGER DEFAULT 0,
+    SP_Status INTEGER DEFAULT 0,
+    SHP_Status INTEGER DEFAULT 0,
+    EV_Status INTEGER DEFAULT 0,
+    Usuario TEXT,
+    DateAdd TEXT,
+    DateEnv TEXT,
+    DateReenv TEXT
+);
