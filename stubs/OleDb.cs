@@ -11,9 +11,10 @@ namespace System.Data.OleDb
     {
         internal SqliteConnection sqlite;
 
+        // WAL lets one connection write while another still reads, as Jet does.
         public OleDbConnection(string connectionString)
         {
-            sqlite = new SqliteConnection("Data Source=" + Regex.Match(connectionString, "Data Source=([^;]*)").Groups[1].Value);
+            sqlite = new SqliteConnection("Journal Mode=WAL;Data Source=" + Regex.Match(connectionString, "Data Source=([^;]*)").Groups[1].Value);
         }
 
         public void Open() { sqlite.Open(); }
