@@ -21,5 +21,8 @@ if [ "$1" = test ]; then
 else
     [ -f $run/bdsgen.db ] || sqlite3 $run/bdsgen.db < db/bdsgen.sql
     dotnet build src
-    mono src/bin/Debug/net48/ftp_img.exe
+    exe=$PWD/src/bin/Debug/net48/ftp_img.exe
+    mono "$exe"
+    # After an error the program starts a new copy of itself and exits: the servers wait for it.
+    while pgrep -f "$exe" >/dev/null; do sleep 1; done
 fi
