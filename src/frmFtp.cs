@@ -654,20 +654,24 @@ namespace ftp_img
                 int intBufferLength = 2048;
                 byte[] abyBuffer = new byte[intBufferLength];
                 int intBytesRead;
-                FileStream objFileStream = objFile.OpenRead();
-                Stream strFTPStream = objFTPRequest.GetRequestStream();
-                intBytesRead = objFileStream.Read(abyBuffer, 0, intBufferLength);
-                while (intBytesRead != 0)
+                // The using blocks close both streams when the upload fails too, so the final
+                // file is not left locked.
+                using (FileStream objFileStream = objFile.OpenRead())
+                using (Stream strFTPStream = objFTPRequest.GetRequestStream())
                 {
-                    strFTPStream.Write(abyBuffer, 0, intBytesRead);
                     intBytesRead = objFileStream.Read(abyBuffer, 0, intBufferLength);
+                    while (intBytesRead != 0)
+                    {
+                        strFTPStream.Write(abyBuffer, 0, intBytesRead);
+                        intBytesRead = objFileStream.Read(abyBuffer, 0, intBufferLength);
+                    }
+
+                    // Set after the last chunk is written and before the streams are closed.
+                    iStatusEnvio = 1;
+
+                    strFTPStream.Close();
+                    objFileStream.Close();
                 }
-
-                // Set after the last chunk is written and before the streams are closed.
-                iStatusEnvio = 1;
-
-                strFTPStream.Close();
-                objFileStream.Close();
 
             }
             catch (Exception)

@@ -277,6 +277,9 @@ namespace ftp_img.Tests
             Assert.Equal(new[] { "0", "0", "1" }, Query(Fotos, "SELECT StatusFtpNet, StatusUpd, StatusFtpBr FROM tblFotos").Single());
             Assert.Equal(Color.Red, Get<ToolStripStatusLabel>("tsslNET").ForeColor);
             Assert.Empty(Query(Store, "SELECT * FROM Sebos_Produtos_Imagens"));
+
+            // The failed upload closed the final file, so the next cycle can delete and replace it.
+            File.OpenWrite(Images + "10_789_2.jpg").Close();
         }
 
         [Fact]
