@@ -138,7 +138,7 @@ namespace ftp_img
                                     ImageCodecInfo jpgEncoder = ImageCodecInfo.GetImageEncoders().First(enc => enc.FormatID == ImageFormat.Jpeg.Guid);
                                     System.Drawing.Imaging.Encoder encoder = System.Drawing.Imaging.Encoder.Quality;
                                     EncoderParameters myEncoderParameters = new EncoderParameters(1);
-                                    EncoderParameter myEncoderParameter = new EncoderParameter(encoder, 300L);
+                                    EncoderParameter myEncoderParameter = new EncoderParameter(encoder, 100L);
                                     myEncoderParameters.Param[0] = myEncoderParameter;
                                     original_image.Save(cArquivoFnl, jpgEncoder, myEncoderParameters);
                                 }
