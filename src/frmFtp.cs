@@ -149,7 +149,7 @@ namespace ftp_img
                                 File.Copy(reader["Caminho"].ToString(), cArquivoFnl);
                             }
 
-                            if (reader["Caminho"].ToString() == "")
+                            if (reader["NomeArq"].ToString() == "")
                             {
                                 cSQL = "UPDATE tblFotos SET NomeArq=? WHERE Id=?";
                                 OleDbCommand cmdUp = new OleDbCommand(cSQL, cnnConectaOleDB);
