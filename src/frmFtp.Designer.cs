@@ -110,7 +110,7 @@ namespace ftp_img
             this.rbNaoEnviado.TabIndex = 18;
             this.rbNaoEnviado.Text = "&Não enviado";
             this.rbNaoEnviado.UseVisualStyleBackColor = true;
-            this.rbNaoEnviado.CheckedChanged += new System.EventHandler(this.radioButton1_CheckedChanged);
+            this.rbNaoEnviado.CheckedChanged += new System.EventHandler(this.rbNaoEnviado_CheckedChanged);
             // 
             // rbEnviado
             // 

@@ -686,7 +686,7 @@ namespace ftp_img
             PreencheGrid();
         }
 
-        private void radioButton1_CheckedChanged(object sender, EventArgs e)
+        private void rbNaoEnviado_CheckedChanged(object sender, EventArgs e)
         {
             cMostrar = "NÃO ENVIADO";
             PreencheGrid();
