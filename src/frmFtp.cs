@@ -789,8 +789,7 @@ namespace ftp_img
             {
                 timer1.Enabled = false;
                 lblPausarEnvio.Text = "Reativar envio";
-                string cMsg = tsslStatus.Text + " (ENVIO PAUSADO)";
-                tsslStatus.Text = cMsg;
+                tsslStatus.Text = tsslStatus.Text + " (ENVIO PAUSADO)";
                 lblReenviaImagem.Enabled = true;
             }
             else
@@ -835,8 +834,7 @@ namespace ftp_img
                     {
                         if (File.Exists(gridProdutos.Rows[e.RowIndex].Cells[14].Value.ToString()))
                         {
-                            System.Diagnostics.Process proc;
-                            proc = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
                             {
                                 WorkingDirectory = Path.GetDirectoryName(gridProdutos.Rows[e.RowIndex].Cells[14].Value.ToString()),
                                 FileName = Path.GetFileName(gridProdutos.Rows[e.RowIndex].Cells[14].Value.ToString())
@@ -854,8 +852,7 @@ namespace ftp_img
                     {
                         if (File.Exists(gridProdutos.Rows[e.RowIndex].Cells[15].Value.ToString()))
                         {
-                            System.Diagnostics.Process proc;
-                            proc = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
                             {
                                 WorkingDirectory = Path.GetDirectoryName(gridProdutos.Rows[e.RowIndex].Cells[15].Value.ToString()),
                                 FileName = Path.GetFileName(gridProdutos.Rows[e.RowIndex].Cells[15].Value.ToString())
